@@ -1,0 +1,240 @@
+using System;
+using System.Windows.Forms;
+using System.Xml;
+using System.IO;
+using System.Net.NetworkInformation;
+using System.Net;
+using Microsoft.Win32;
+
+namespace GalviTec
+{
+    static class Program
+    {
+        public static String UpgradeRequiredMessage = "You Need to Upgrade GalviTec In order to continue";
+        public static String GpsDumpNeededMessage = "GPSDUMP is Needed, Please connect to Internet in order to download it";
+        public static String InternetRequiredMessage = "You must be connected to Internet in order to download essential files";
+        public static String ServerConnectionErrorMessage = "Could not connect to the server:";
+        public static String ReservedText004;
+        public static String ReservedText005;
+        public static String ReservedText006;
+        public static String ReservedText007;
+        public static String ReservedText008;
+        public static String ReservedText009;
+        public static String ReservedText010;
+        public static String ReservedText011;
+        public static String ReservedText012;
+        public static String ReservedText013;
+        public static String ReservedText014;
+        public static String ReservedText015;
+        public static String ReservedText016;
+        public static String ReservedText017;
+        public static String ReservedText018;
+        public static String ReservedText019;
+        public static String ReservedText020;
+        public static String ReservedText021;
+        public static String ReservedText022;
+        public static String ReservedText023;
+        public static String ReservedText024;
+        public static String ReservedText025;
+        public static String ReservedText026;
+        public static String ReservedText027;
+        public static String ReservedText028;
+        public static String ReservedText029;
+        public static String ReservedText030;
+        public static String ReservedText031;
+        public static String ReservedText032;
+        public static String ReservedText033;
+        public static String ReservedText034;
+        public static String ReservedText035;
+        public static String ReservedText036;
+        public static String ReservedText037;
+        public static String ReservedText038;
+        public static String ReservedText039;
+        public static String ReservedText040;
+        public static String ReservedText041;
+        public static String ReservedText042;
+        public static String ReservedText043;
+        public static String ReservedText044;
+        public static String ReservedText045;
+        public static String ReservedText046;
+        public static String ReservedText047;
+
+        public static String Language;
+        public static String uSrPath;
+
+        public static XmlDocument doc = new XmlDocument();
+        public static String FlightsFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\My Flights";
+        private static String OldFlights = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\My Fligts";
+        public static String GpsDump = String.Empty;
+
+        public const int MYVERSION = 10005;
+
+        static Boolean internet_connection(String server)
+        {
+            try
+            {
+                Dns.GetHostEntry(server);
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+
+            // Sets your flight data folder
+            if ((Directory.Exists(OldFlights)) && (!Directory.Exists(FlightsFolder)))
+            {
+                Directory.Move(OldFlights, FlightsFolder);
+            }
+            if (!Directory.Exists(FlightsFolder))
+            {
+                Directory.CreateDirectory(FlightsFolder);
+            }
+
+            Language = RegistryAccess.GetStringRegistryValue("Language", "english");
+            uSrPath = FlightsFolder + "\\";
+
+            New_get_conf();
+        }
+
+        static void New_get_conf()
+        {
+            if (!internet_connection("www.flightserver.example"))
+            {
+                //em caso de nao ter acesso à internet
+                if (File.Exists(uSrPath + "config.xml"))
+                {
+                    try
+                    {
+                        doc.Load(uSrPath + "config.xml");
+                        GpsDump = doc.SelectSingleNode("leonardo/gpsdump").Attributes["version"].Value;
+                        double GpsDumpSize = double.Parse(doc.SelectSingleNode("leonardo/gpsdump").Attributes["size"].Value);
+                        FileInfo directory = new FileInfo(FlightsFolder + "\\" + GpsDump);
+                        if (directory.Attributes == FileAttributes.Directory)
+                        {
+                            GpsDumpNeededMessage = RegistryAccess.GetStringRegistryValue("002", GpsDumpNeededMessage);
+                            MessageBox.Show(GpsDumpNeededMessage);
+                            Application.Exit();
+                            return;
+                        }
+                        else
+                        {
+                            if (File.Exists(FlightsFolder + "\\" + GpsDump))
+                            {
+                                FileInfo DumpFile = new FileInfo(FlightsFolder + "\\" + GpsDump);
+                                if (DumpFile.Length != GpsDumpSize)
+                                {
+                                    GpsDumpNeededMessage = RegistryAccess.GetStringRegistryValue("002", GpsDumpNeededMessage);
+                                    MessageBox.Show(GpsDumpNeededMessage);
+                                }
+                            }
+                        }
+                        if (!File.Exists(FlightsFolder + "\\" + GpsDump))
+                        {
+                            GpsDumpNeededMessage = RegistryAccess.GetStringRegistryValue("002", GpsDumpNeededMessage);
+                            MessageBox.Show(GpsDumpNeededMessage);
+                            Application.Exit();
+                            return;
+                        }
+                    }
+                    catch (Exception e1)
+                    {
+                        InternetRequiredMessage = RegistryAccess.GetStringRegistryValue("003", InternetRequiredMessage);
+                        MessageBox.Show(InternetRequiredMessage + "\n" + e1.Message.ToString());
+                        Application.Exit();
+                        return;
+                    }
+                }
+                else
+                {
+                    InternetRequiredMessage = RegistryAccess.GetStringRegistryValue("003", InternetRequiredMessage);
+                    MessageBox.Show(InternetRequiredMessage);
+                    Application.Exit();
+                    return;
+                }
+            }
+            else
+            {
+                Language = RegistryAccess.GetStringRegistryValue("Language", "english");
+                try
+                {
+                    doc.Load("http://www.flightserver.example/GalviTec/galvitec");
+                    doc.Save(uSrPath + "config.xml");
+                    if (Convert.ToInt16(doc.SelectSingleNode("leonardo/galvitec").Attributes["version"].Value) > MYVERSION)
+                    {
+                        UpgradeRequiredMessage = RegistryAccess.GetStringRegistryValue("001", UpgradeRequiredMessage);
+                        MessageBox.Show(UpgradeRequiredMessage + " \n");
+                        System.Diagnostics.Process.Start("http://www.flightserver.example/GalviTec/galvitec.php?l=" + Language);
+                        Application.Exit();
+                        return;
+                    }
+                }
+                catch
+                {
+                    if (File.Exists(uSrPath + "config.xml"))
+                    {
+                        doc.Load(uSrPath + "config.xml");
+                    }
+                    else
+                        Application.Exit();
+                    return;
+                }
+
+                GpsDump = doc.SelectSingleNode("leonardo/gpsdump").Attributes["version"].Value;
+                double GpsdumpSize = double.Parse(doc.SelectSingleNode("leonardo/gpsdump").Attributes["size"].Value);
+                FileInfo dir = new FileInfo(FlightsFolder + "\\" + GpsDump);
+                if (dir.Attributes != FileAttributes.Directory)
+                {
+                    if (File.Exists(FlightsFolder + "\\" + GpsDump))
+                    {
+                        if (File.Exists(FlightsFolder + "\\" + GpsDump))
+                        {
+                            FileInfo wwf = new FileInfo(FlightsFolder + "\\" + GpsDump);
+                            if (wwf.Length != GpsdumpSize)
+                            {
+                                File.Delete(FlightsFolder + "\\" + GpsDump);
+                                if (internet_connection("www.gethome.no"))
+                                {
+                                    new DownloadingGpsdump().ShowDialog();
+                                }
+                                else
+                                {
+                                    ServerConnectionErrorMessage = RegistryAccess.GetStringRegistryValue("003A", ServerConnectionErrorMessage);
+                                    MessageBox.Show(ServerConnectionErrorMessage + "\n http://www.gethome.no");
+                                }
+                            }
+                        }
+                    }
+                    else
+                    {
+                        if (internet_connection("www.gethome.no"))
+                        {
+                            new DownloadingGpsdump().ShowDialog();
+                        }
+                        else
+                        {
+                            ServerConnectionErrorMessage = RegistryAccess.GetStringRegistryValue("003A", ServerConnectionErrorMessage);
+                            MessageBox.Show(ServerConnectionErrorMessage + "\n http://www.gethome.no");
+                        }
+                    }
+                }
+                else
+                {
+                    GpsDumpNeededMessage = RegistryAccess.GetStringRegistryValue("002", GpsDumpNeededMessage);
+                    MessageBox.Show(GpsDumpNeededMessage);
+                    Application.Exit();
+                    return;
+                }
+            }
+            Application.Run(new MainForm());
+        }
+    }
+}
