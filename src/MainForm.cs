@@ -166,43 +166,43 @@ namespace GalviTec
             string s = string.Empty;
             if ((s == string.Empty) && (this.c_servers.Text == string.Empty))
             {
-                s = Program._004;
+                s = Program.ReservedText004;
             }
             if (s == string.Empty && this.c_gliders.Text == string.Empty)
             {
-                s = Program._005;
+                s = Program.ReservedText005;
             }
             if ((s == string.Empty) && (this.c_brands.Text.Trim() == string.Empty))
             {
-                s = Program._006;
+                s = Program.ReservedText006;
             }
             if ((s == string.Empty) && (this.t_glider.Text.Trim() == string.Empty))
             {
-                s = Program._007;
+                s = Program.ReservedText007;
             }
             if ((this.c_gliders.Text == "Paramotor") || (this.c_gliders.Text == "Paraglider"))
             {
                 if ((s == string.Empty) && (this.c_certification.Text == string.Empty))
                 {
-                    s = Program._008;
+                    s = Program.ReservedText008;
                 }
                 if ((s == string.Empty) && (this.c_category.Text == string.Empty))
                 {
-                    s = Program._009;
+                    s = Program.ReservedText009;
                 }
             }
             if ((s == string.Empty) && (this.t_user.Text.Trim() == string.Empty))
             {
-                s = Program._010;
+                s = Program.ReservedText010;
             }
             if ((s == string.Empty) && (this.t_pass.Text.Trim() == string.Empty))
             {
-                s = Program._011;
+                s = Program.ReservedText011;
             }
             string abc = string.Empty;
             if ((s == string.Empty) && (this.ListFlights.SelectedIndices.Count == 0))
             {
-                s = Program._012;
+                s = Program.ReservedText012;
             }
             if (s == string.Empty)
             {
@@ -222,7 +222,7 @@ namespace GalviTec
             // not contact the server.
             if ((s == string.Empty) && !internet_connection(abc))
             {
-                s = Program._003A + this.server;
+                s = Program.ServerConnectionErrorMessage + this.server;
             }
             if (s == string.Empty)
             {
@@ -258,17 +258,17 @@ namespace GalviTec
             this.Poff = Convert.ToBoolean(this._026.Checked);
             if (s == string.Empty && this.comport == string.Empty)
             {
-                s = Program._013;
+                s = Program.ReservedText013;
                 this.CboCom.Focus();
             }
             if (s == string.Empty && this.gps == string.Empty)
             {
-                s = Program._014;
+                s = Program.ReservedText014;
                 this.CboGPS.Focus();
             }
             if (s == string.Empty && this.pilot == string.Empty)
             {
-                s = Program._015;
+                s = Program.ReservedText015;
             }
             if (s == string.Empty)
             {
@@ -416,83 +416,83 @@ namespace GalviTec
             {
                 this.L = Program.doc.SelectSingleNode("leonardo/language[@name='" + lang + "']");
                 // Keys 001 to 003A are also cached in the registry.
-                Program._001 = this.L.SelectSingleNode("id[@k='001']").Attributes["v"].Value;
-                RegistryAccess.SetStringRegistryValue("001", Program._001);
-                Program._002 = this.L.SelectSingleNode("id[@k='002']").Attributes["v"].Value;
-                RegistryAccess.SetStringRegistryValue("002", Program._002);
-                Program._003 = this.L.SelectSingleNode("id[@k='003']").Attributes["v"].Value;
-                RegistryAccess.SetStringRegistryValue("003", Program._003);
-                Program._003A = this.L.SelectSingleNode("id[@k='003A']").Attributes["v"].Value;
-                RegistryAccess.SetStringRegistryValue("003A", Program._003A);
-                Program._004 = this.L.SelectSingleNode("id[@k='004']").Attributes["v"].Value;
-                Program._005 = this.L.SelectSingleNode("id[@k='005']").Attributes["v"].Value;
-                Program._006 = this.L.SelectSingleNode("id[@k='006']").Attributes["v"].Value;
-                Program._007 = this.L.SelectSingleNode("id[@k='007']").Attributes["v"].Value;
-                Program._008 = this.L.SelectSingleNode("id[@k='008']").Attributes["v"].Value;
-                Program._009 = this.L.SelectSingleNode("id[@k='009']").Attributes["v"].Value;
-                Program._010 = this.L.SelectSingleNode("id[@k='010']").Attributes["v"].Value;
-                Program._011 = this.L.SelectSingleNode("id[@k='011']").Attributes["v"].Value;
-                Program._012 = this.L.SelectSingleNode("id[@k='012']").Attributes["v"].Value;
-                Program._013 = this.L.SelectSingleNode("id[@k='013']").Attributes["v"].Value;
-                Program._014 = this.L.SelectSingleNode("id[@k='014']").Attributes["v"].Value;
-                Program._015 = this.L.SelectSingleNode("id[@k='015']").Attributes["v"].Value;
-                Program._016 = this.L.SelectSingleNode("id[@k='016']").Attributes["v"].Value;
-                Program._017 = this.L.SelectSingleNode("id[@k='017']").Attributes["v"].Value;
-                Program._018 = this.L.SelectSingleNode("id[@k='018']").Attributes["v"].Value;
-                Program._019 = this.L.SelectSingleNode("id[@k='019']").Attributes["v"].Value;
-                Program._020 = this.L.SelectSingleNode("id[@k='020']").Attributes["v"].Value;
-                Program._021 = this.L.SelectSingleNode("id[@k='021']").Attributes["v"].Value;
-                Program._022 = this.L.SelectSingleNode("id[@k='022']").Attributes["v"].Value;
-                this.set_lang_text(this._022, Program._022);
-                Program._023 = this.L.SelectSingleNode("id[@k='023']").Attributes["v"].Value;
-                this.set_lang_text(this._023, Program._023);
-                Program._024 = this.L.SelectSingleNode("id[@k='024']").Attributes["v"].Value;
-                this.set_lang_text(this._024, Program._024);
-                Program._025 = this.L.SelectSingleNode("id[@k='025']").Attributes["v"].Value;
-                this.set_lang_text(this._025, Program._025);
-                Program._026 = this.L.SelectSingleNode("id[@k='026']").Attributes["v"].Value;
-                this.set_lang_text(this._026, Program._026);
-                Program._027 = this.L.SelectSingleNode("id[@k='027']").Attributes["v"].Value;
-                this.set_lang_text(this._027, Program._027);
-                Program._028 = this.L.SelectSingleNode("id[@k='028']").Attributes["v"].Value;
-                this.set_lang_text(this._028, Program._028);
-                Program._029 = this.L.SelectSingleNode("id[@k='029']").Attributes["v"].Value;
-                this.set_lang_text(this._029, Program._029);
-                Program._030 = this.L.SelectSingleNode("id[@k='030']").Attributes["v"].Value;
-                this.set_lang_text(this._030, Program._030);
-                Program._031 = this.L.SelectSingleNode("id[@k='031']").Attributes["v"].Value;
-                this.set_lang_text(this._031, Program._031);
-                Program._032 = this.L.SelectSingleNode("id[@k='032']").Attributes["v"].Value;
-                this.set_lang_text(this._032, Program._032);
-                Program._033 = this.L.SelectSingleNode("id[@k='033']").Attributes["v"].Value;
-                this.set_lang_text(this._033, Program._033);
-                Program._034 = this.L.SelectSingleNode("id[@k='034']").Attributes["v"].Value;
-                this.set_lang_text(this._034, Program._034);
-                Program._035 = this.L.SelectSingleNode("id[@k='035']").Attributes["v"].Value;
-                this.set_lang_text(this._035, Program._035);
-                Program._036 = this.L.SelectSingleNode("id[@k='036']").Attributes["v"].Value;
-                this.set_lang_text(this._036, Program._036);
-                Program._037 = this.L.SelectSingleNode("id[@k='037']").Attributes["v"].Value;
-                this.set_lang_text(this._037, Program._037);
-                Program._038 = this.L.SelectSingleNode("id[@k='038']").Attributes["v"].Value;
-                this.set_lang_text(this._038, Program._038);
-                Program._039 = this.L.SelectSingleNode("id[@k='039']").Attributes["v"].Value;
-                this.set_lang_text(this._039, Program._039);
-                Program._040 = this.L.SelectSingleNode("id[@k='040']").Attributes["v"].Value;
-                this.set_lang_text(this._040, Program._040);
-                Program._041 = this.L.SelectSingleNode("id[@k='041']").Attributes["v"].Value;
-                this.set_lang_text(this._041, Program._041);
-                Program._042 = this.L.SelectSingleNode("id[@k='042']").Attributes["v"].Value;
-                this.set_lang_text(this._042, Program._042);
-                Program._043 = this.L.SelectSingleNode("id[@k='043']").Attributes["v"].Value;
-                Program._044 = this.L.SelectSingleNode("id[@k='044']").Attributes["v"].Value;
-                this.set_lang_text(this._044, Program._044);
-                Program._045 = this.L.SelectSingleNode("id[@k='045']").Attributes["v"].Value;
-                this.set_lang_text(this._045, Program._045);
-                Program._046 = this.L.SelectSingleNode("id[@k='046']").Attributes["v"].Value;
-                this.set_lang_text(this._046, Program._046);
-                Program._047 = this.L.SelectSingleNode("id[@k='047']").Attributes["v"].Value;
-                this.set_lang_text(this._047, Program._047);
+                Program.UpgradeRequiredMessage = this.L.SelectSingleNode("id[@k='001']").Attributes["v"].Value;
+                RegistryAccess.SetStringRegistryValue("001", Program.UpgradeRequiredMessage);
+                Program.GpsDumpNeededMessage = this.L.SelectSingleNode("id[@k='002']").Attributes["v"].Value;
+                RegistryAccess.SetStringRegistryValue("002", Program.GpsDumpNeededMessage);
+                Program.InternetRequiredMessage = this.L.SelectSingleNode("id[@k='003']").Attributes["v"].Value;
+                RegistryAccess.SetStringRegistryValue("003", Program.InternetRequiredMessage);
+                Program.ServerConnectionErrorMessage = this.L.SelectSingleNode("id[@k='003A']").Attributes["v"].Value;
+                RegistryAccess.SetStringRegistryValue("003A", Program.ServerConnectionErrorMessage);
+                Program.ReservedText004 = this.L.SelectSingleNode("id[@k='004']").Attributes["v"].Value;
+                Program.ReservedText005 = this.L.SelectSingleNode("id[@k='005']").Attributes["v"].Value;
+                Program.ReservedText006 = this.L.SelectSingleNode("id[@k='006']").Attributes["v"].Value;
+                Program.ReservedText007 = this.L.SelectSingleNode("id[@k='007']").Attributes["v"].Value;
+                Program.ReservedText008 = this.L.SelectSingleNode("id[@k='008']").Attributes["v"].Value;
+                Program.ReservedText009 = this.L.SelectSingleNode("id[@k='009']").Attributes["v"].Value;
+                Program.ReservedText010 = this.L.SelectSingleNode("id[@k='010']").Attributes["v"].Value;
+                Program.ReservedText011 = this.L.SelectSingleNode("id[@k='011']").Attributes["v"].Value;
+                Program.ReservedText012 = this.L.SelectSingleNode("id[@k='012']").Attributes["v"].Value;
+                Program.ReservedText013 = this.L.SelectSingleNode("id[@k='013']").Attributes["v"].Value;
+                Program.ReservedText014 = this.L.SelectSingleNode("id[@k='014']").Attributes["v"].Value;
+                Program.ReservedText015 = this.L.SelectSingleNode("id[@k='015']").Attributes["v"].Value;
+                Program.ReservedText016 = this.L.SelectSingleNode("id[@k='016']").Attributes["v"].Value;
+                Program.ReservedText017 = this.L.SelectSingleNode("id[@k='017']").Attributes["v"].Value;
+                Program.ReservedText018 = this.L.SelectSingleNode("id[@k='018']").Attributes["v"].Value;
+                Program.ReservedText019 = this.L.SelectSingleNode("id[@k='019']").Attributes["v"].Value;
+                Program.ReservedText020 = this.L.SelectSingleNode("id[@k='020']").Attributes["v"].Value;
+                Program.ReservedText021 = this.L.SelectSingleNode("id[@k='021']").Attributes["v"].Value;
+                Program.ReservedText022 = this.L.SelectSingleNode("id[@k='022']").Attributes["v"].Value;
+                this.set_lang_text(this._022, Program.ReservedText022);
+                Program.ReservedText023 = this.L.SelectSingleNode("id[@k='023']").Attributes["v"].Value;
+                this.set_lang_text(this._023, Program.ReservedText023);
+                Program.ReservedText024 = this.L.SelectSingleNode("id[@k='024']").Attributes["v"].Value;
+                this.set_lang_text(this._024, Program.ReservedText024);
+                Program.ReservedText025 = this.L.SelectSingleNode("id[@k='025']").Attributes["v"].Value;
+                this.set_lang_text(this._025, Program.ReservedText025);
+                Program.ReservedText026 = this.L.SelectSingleNode("id[@k='026']").Attributes["v"].Value;
+                this.set_lang_text(this._026, Program.ReservedText026);
+                Program.ReservedText027 = this.L.SelectSingleNode("id[@k='027']").Attributes["v"].Value;
+                this.set_lang_text(this._027, Program.ReservedText027);
+                Program.ReservedText028 = this.L.SelectSingleNode("id[@k='028']").Attributes["v"].Value;
+                this.set_lang_text(this._028, Program.ReservedText028);
+                Program.ReservedText029 = this.L.SelectSingleNode("id[@k='029']").Attributes["v"].Value;
+                this.set_lang_text(this._029, Program.ReservedText029);
+                Program.ReservedText030 = this.L.SelectSingleNode("id[@k='030']").Attributes["v"].Value;
+                this.set_lang_text(this._030, Program.ReservedText030);
+                Program.ReservedText031 = this.L.SelectSingleNode("id[@k='031']").Attributes["v"].Value;
+                this.set_lang_text(this._031, Program.ReservedText031);
+                Program.ReservedText032 = this.L.SelectSingleNode("id[@k='032']").Attributes["v"].Value;
+                this.set_lang_text(this._032, Program.ReservedText032);
+                Program.ReservedText033 = this.L.SelectSingleNode("id[@k='033']").Attributes["v"].Value;
+                this.set_lang_text(this._033, Program.ReservedText033);
+                Program.ReservedText034 = this.L.SelectSingleNode("id[@k='034']").Attributes["v"].Value;
+                this.set_lang_text(this._034, Program.ReservedText034);
+                Program.ReservedText035 = this.L.SelectSingleNode("id[@k='035']").Attributes["v"].Value;
+                this.set_lang_text(this._035, Program.ReservedText035);
+                Program.ReservedText036 = this.L.SelectSingleNode("id[@k='036']").Attributes["v"].Value;
+                this.set_lang_text(this._036, Program.ReservedText036);
+                Program.ReservedText037 = this.L.SelectSingleNode("id[@k='037']").Attributes["v"].Value;
+                this.set_lang_text(this._037, Program.ReservedText037);
+                Program.ReservedText038 = this.L.SelectSingleNode("id[@k='038']").Attributes["v"].Value;
+                this.set_lang_text(this._038, Program.ReservedText038);
+                Program.ReservedText039 = this.L.SelectSingleNode("id[@k='039']").Attributes["v"].Value;
+                this.set_lang_text(this._039, Program.ReservedText039);
+                Program.ReservedText040 = this.L.SelectSingleNode("id[@k='040']").Attributes["v"].Value;
+                this.set_lang_text(this._040, Program.ReservedText040);
+                Program.ReservedText041 = this.L.SelectSingleNode("id[@k='041']").Attributes["v"].Value;
+                this.set_lang_text(this._041, Program.ReservedText041);
+                Program.ReservedText042 = this.L.SelectSingleNode("id[@k='042']").Attributes["v"].Value;
+                this.set_lang_text(this._042, Program.ReservedText042);
+                Program.ReservedText043 = this.L.SelectSingleNode("id[@k='043']").Attributes["v"].Value;
+                Program.ReservedText044 = this.L.SelectSingleNode("id[@k='044']").Attributes["v"].Value;
+                this.set_lang_text(this._044, Program.ReservedText044);
+                Program.ReservedText045 = this.L.SelectSingleNode("id[@k='045']").Attributes["v"].Value;
+                this.set_lang_text(this._045, Program.ReservedText045);
+                Program.ReservedText046 = this.L.SelectSingleNode("id[@k='046']").Attributes["v"].Value;
+                this.set_lang_text(this._046, Program.ReservedText046);
+                Program.ReservedText047 = this.L.SelectSingleNode("id[@k='047']").Attributes["v"].Value;
+                this.set_lang_text(this._047, Program.ReservedText047);
                 Program.Language = lang;
             }
             catch
@@ -1055,7 +1055,7 @@ namespace GalviTec
             }
             catch
             {
-                MessageBox.Show(Program._016);
+                MessageBox.Show(Program.ReservedText016);
             }
         }
 
@@ -1067,7 +1067,7 @@ namespace GalviTec
             }
             catch
             {
-                MessageBox.Show(Program._017);
+                MessageBox.Show(Program.ReservedText017);
             }
         }
 
@@ -1260,7 +1260,7 @@ namespace GalviTec
             this.p.StartInfo.FileName = Program.FlightsFolder + @"\" + Program.GpsDump;
             this.p.StartInfo.Arguments = GpsArg;
             this.p.Start();
-            this.Tmessages.Text = Program._018;
+            this.Tmessages.Text = Program.ReservedText018;
         }
 
         /// <summary>
