@@ -272,6 +272,7 @@ namespace GalviTec
             }
             if (s == string.Empty)
             {
+                this.GpsArgs = this.comport + " " + this.gps + " /pilot=\"" + this.pilot + "\"";
                 try
                 {
                     // Each "/"-separated entry of the newstrings attribute is either "arg=Control"
@@ -292,7 +293,7 @@ namespace GalviTec
                                 }
                                 else
                                 {
-                                    this.GpsArgs = this.GpsArgs + "/" + strArray[0] + "=" + this.Controls[strArray[1]].Text;
+                                    this.GpsArgs = this.GpsArgs + " /" + strArray[0] + "=" + this.Controls[strArray[1]].Text;
                                 }
                             }
                             if (strArray.Length == 3)
@@ -309,7 +310,7 @@ namespace GalviTec
                                 {
                                     // Two-control entries join both texts with a space and wrap
                                     // them in quotes, for example arg="Brazil Quixada".
-                                    this.GpsArgs = this.GpsArgs + "/" + strArray[0] + "=\"" + this.Controls[strArray[1]].Text + " " + this.Controls[strArray[2]].Text + "\"";
+                                    this.GpsArgs = this.GpsArgs + " /" + strArray[0] + "=\"" + this.Controls[strArray[1]].Text + " " + this.Controls[strArray[2]].Text + "\"";
                                 }
                             }
                         }
@@ -326,9 +327,6 @@ namespace GalviTec
                 RegistryAccess.SetStringRegistryValue("gps", this.CboGPS.Text);
                 RegistryAccess.SetStringRegistryValue("FlyingGountry", this.tFlCountry.Text);
                 RegistryAccess.SetStringRegistryValue("FlyingPlace", this.tFlplace.Text);
-
-                // The downloader arguments are rebuilt from the port, device and pilot only.
-                GpsArgs = comport + " " + gps + " /pilot=\"" + pilot + "\"";
                 this.StartDlTrk(this.GpsArgs);
             }
             else
@@ -1242,16 +1240,16 @@ namespace GalviTec
             this.p = new Process();
             this._028.Enabled = false;
             this._027.Enabled = true;
-            // /pwroff is appended only when Poff is false. Poff is copied from checkbox _026 when
+            // /pwroff is appended only when Poff is true. Poff is copied from checkbox _026 when
             // the download starts.
-            if (!this.Poff)
+            if (this.Poff)
             {
                 GpsArg = GpsArg + " /pwroff";
             }
             // The downloader writes IGC files into FlightsFolder. The trailing backslash is
-            // escaped inside the quotes. /notify and /session tie its WM_COPYDATA messages to this
-            // window and run.
-            GpsArg = GpsArg + " /sendlog=\"1\" /igc_log=\"" + Program.FlightsFolder + "\\\" /notify=" + this.ClName + " /session=" + this.session + " /win=0 /exit";
+            // doubled so that the closing quote is not escaped. /notify and /session tie its
+            // WM_COPYDATA messages to this window and run.
+            GpsArg = GpsArg + " /sendlog=\"1\" /igc_log=\"" + Program.FlightsFolder + "\\\\\" /notify=" + this.ClName + " /session=" + this.session + " /win=0 /exit";
             this.p.Exited += new EventHandler(this.EndDlTrk);
             // Exited is raised only when EnableRaisingEvents is true. SynchronizingObject marshals
             // EndDlTrk onto the UI thread, so it can touch controls directly.
