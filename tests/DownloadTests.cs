@@ -42,6 +42,7 @@ public class DownloadTests : IDisposable
     public void TheDownloaderGetsTheFieldsAndTheNewFlightIsListedFirst()
     {
         File.WriteAllText(Program.FlightsFolder + "\\2000-01-01-old.igc", "");
+        Ui.Get<CheckBox>(this.form, "_026").Checked = true;
 
         Assert.Empty(Ui.Click(this.form, "BtDown_Click"));
         Assert.Equal("Downloading...", Ui.Get<TextBox>(this.form, "Tmessages").Text);
