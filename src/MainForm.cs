@@ -233,8 +233,8 @@ namespace GalviTec
                 RegistryAccess.SetStringRegistryValue("category", this.c_category.Text);
                 RegistryAccess.SetStringRegistryValue("glider", this.t_glider.Text);
                 RegistryAccess.SetStringRegistryValue("user", this.t_user.Text);
-                // The send button is disabled and turned red here. send_flight re-enables it only
-                // after it has read the response.
+                // The send button is disabled and turned red here. send_flight re-enables it when
+                // the post has ended, with the response read or the error shown.
                 this._040.BackColor = Color.Tomato;
                 this._040.Enabled = false;
                 this.send_flight();
@@ -1152,11 +1152,25 @@ namespace GalviTec
             }
             string requestUrl = this.server;
             string userAgent = "GalviTec Version:" + 10002;
-            HttpWebResponse response = WebHelpers.MultipartFormDataPost(requestUrl, userAgent, postParameters);
-            string s = new StreamReader(response.GetResponseStream()).ReadToEnd();
-            response.Close();
-            this._040.BackColor = this.BackColor;
-            this._040.Enabled = true;
+            string s;
+            try
+            {
+                using (HttpWebResponse response = WebHelpers.MultipartFormDataPost(requestUrl, userAgent, postParameters))
+                using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                {
+                    s = reader.ReadToEnd();
+                }
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(Program.ServerConnectionErrorMessage + this.server + "\n" + exception.Message);
+                return;
+            }
+            finally
+            {
+                this._040.BackColor = this.BackColor;
+                this._040.Enabled = true;
+            }
             // The server's reply is saved as temp.html in the flights folder, overwriting any
             // earlier copy, and opened with the default program.
             if (File.Exists(Program.FlightsFolder + @"\temp.html"))

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Windows.Forms;
@@ -47,6 +48,18 @@ public class SendTests : System.IDisposable
         Ui.Get<ComboBox>(this.form, "c_brands").SelectedItem = "Delta Craft";
         Assert.Throws<Win32Exception>(() => Ui.Click(this.form, "b_send_Click"));
         Assert.Contains("<li>gliderCat: 2</li><li>gliderBrandID: 12</li><li>gliderCertCategory: </li><li>Category: </li>", File.ReadAllText(this.reply));
+    }
+
+    [Fact]
+    public void AnErrorFromTheServerIsShownAndTheSendButtonEnabledAgain()
+    {
+        Program.doc.SelectSingleNode("leonardo/server[@name='Flight Server']").Attributes["url"].Value = "http://www.flightserver.example/closed";
+
+        List<string> messages = Ui.Click(this.form, "b_send_Click");
+
+        Assert.Contains("(404)", Assert.Single(messages));
+        Assert.True(Ui.Get<Button>(this.form, "_040").Enabled);
+        Assert.False(File.Exists(this.reply));
     }
 
     [Fact]
