@@ -172,7 +172,13 @@ namespace GalviTec
                     {
                         UpgradeRequiredMessage = RegistryAccess.GetStringRegistryValue("001", UpgradeRequiredMessage);
                         MessageBox.Show(UpgradeRequiredMessage + " \n");
-                        System.Diagnostics.Process.Start("http://www.flightserver.example/GalviTec/galvitec.php?l=" + Language);
+                        try
+                        {
+                            System.Diagnostics.Process.Start("http://www.flightserver.example/GalviTec/galvitec.php?l=" + Language);
+                        }
+                        catch (System.ComponentModel.Win32Exception)
+                        {
+                        }
                         Application.Exit();
                         return;
                     }
@@ -184,8 +190,10 @@ namespace GalviTec
                         doc.Load(uSrPath + "config.xml");
                     }
                     else
+                    {
                         Application.Exit();
-                    return;
+                        return;
+                    }
                 }
 
                 GpsDump = doc.SelectSingleNode("leonardo/gpsdump").Attributes["version"].Value;

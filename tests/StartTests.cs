@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using System.Xml;
 using GalviTec;
 using Xunit;
@@ -16,6 +17,9 @@ public class StartTests
             mainWindow |= form is MainForm;
             return form is MainForm;
         });
+        // Application.Exit outside a message loop leaves a quit message that would end the next
+        // message box at once.
+        Application.DoEvents();
         return mainWindow;
     }
 
@@ -35,6 +39,27 @@ public class StartTests
         XmlNode gpsdump = saved.SelectSingleNode("leonardo/gpsdump");
         FileInfo downloader = new FileInfo(Program.FlightsFolder + "\\" + gpsdump.Attributes["version"].Value);
         Assert.Equal(long.Parse(gpsdump.Attributes["size"].Value), downloader.Length);
+    }
+
+    [Fact]
+    public void AServerThatCannotHandOutTheConfigLeavesTheCachedConfigToOpenTheMainWindow()
+    {
+        XmlDocument cached = new XmlDocument();
+        cached.Load("http://www.flightserver.example/GalviTec/galvitec");
+        Directory.CreateDirectory(Program.FlightsFolder);
+        cached.Save(Program.FlightsFolder + "\\config.xml");
+        string served = File.ReadAllText(Ui.Config);
+        File.WriteAllText(Ui.Config, "");
+        try
+        {
+            List<string> messages;
+            Assert.True(StartProgram(out messages));
+            Assert.Empty(messages);
+        }
+        finally
+        {
+            File.WriteAllText(Ui.Config, served);
+        }
     }
 
     [Fact]
