@@ -115,7 +115,7 @@ namespace GalviTec
                     try
                     {
                         doc.Load(uSrPath + "config.xml");
-                        GpsDump = doc.SelectSingleNode("leonardo/gpsdump").Attributes["version"].Value;
+                        GpsDump = Path.GetFileName(doc.SelectSingleNode("leonardo/gpsdump").Attributes["version"].Value);
                         double GpsDumpSize = double.Parse(doc.SelectSingleNode("leonardo/gpsdump").Attributes["size"].Value);
                         FileInfo directory = new FileInfo(FlightsFolder + "\\" + GpsDump);
                         if (directory.Attributes == FileAttributes.Directory)
@@ -196,7 +196,7 @@ namespace GalviTec
                     }
                 }
 
-                GpsDump = doc.SelectSingleNode("leonardo/gpsdump").Attributes["version"].Value;
+                GpsDump = Path.GetFileName(doc.SelectSingleNode("leonardo/gpsdump").Attributes["version"].Value);
                 double GpsdumpSize = double.Parse(doc.SelectSingleNode("leonardo/gpsdump").Attributes["size"].Value);
                 FileInfo dir = new FileInfo(FlightsFolder + "\\" + GpsDump);
                 if (dir.Attributes != FileAttributes.Directory)
