@@ -166,43 +166,43 @@ namespace GalviTec
             string s = string.Empty;
             if ((s == string.Empty) && (this.c_servers.Text == string.Empty))
             {
-                s = Program.ReservedText004;
+                s = Program.ServerRequiredMessage;
             }
             if (s == string.Empty && this.c_gliders.Text == string.Empty)
             {
-                s = Program.ReservedText005;
+                s = Program.GliderTypeRequiredMessage;
             }
             if ((s == string.Empty) && (this.c_brands.Text.Trim() == string.Empty))
             {
-                s = Program.ReservedText006;
+                s = Program.BrandRequiredMessage;
             }
             if ((s == string.Empty) && (this.t_glider.Text.Trim() == string.Empty))
             {
-                s = Program.ReservedText007;
+                s = Program.GliderModelRequiredMessage;
             }
             if ((this.c_gliders.Text == "Paramotor") || (this.c_gliders.Text == "Paraglider"))
             {
                 if ((s == string.Empty) && (this.c_certification.Text == string.Empty))
                 {
-                    s = Program.ReservedText008;
+                    s = Program.CertificationRequiredMessage;
                 }
                 if ((s == string.Empty) && (this.c_category.Text == string.Empty))
                 {
-                    s = Program.ReservedText009;
+                    s = Program.CategoryRequiredMessage;
                 }
             }
             if ((s == string.Empty) && (this.t_user.Text.Trim() == string.Empty))
             {
-                s = Program.ReservedText010;
+                s = Program.UserRequiredMessage;
             }
             if ((s == string.Empty) && (this.t_pass.Text.Trim() == string.Empty))
             {
-                s = Program.ReservedText011;
+                s = Program.PasswordRequiredMessage;
             }
             string abc = string.Empty;
             if ((s == string.Empty) && (this.ListFlights.SelectedIndices.Count == 0))
             {
-                s = Program.ReservedText012;
+                s = Program.FlightRequiredMessage;
             }
             if (s == string.Empty)
             {
@@ -258,17 +258,17 @@ namespace GalviTec
             this.Poff = Convert.ToBoolean(this._026.Checked);
             if (s == string.Empty && this.comport == string.Empty)
             {
-                s = Program.ReservedText013;
+                s = Program.PortRequiredMessage;
                 this.CboCom.Focus();
             }
             if (s == string.Empty && this.gps == string.Empty)
             {
-                s = Program.ReservedText014;
+                s = Program.GpsModelRequiredMessage;
                 this.CboGPS.Focus();
             }
             if (s == string.Empty && this.pilot == string.Empty)
             {
-                s = Program.ReservedText015;
+                s = Program.PilotRequiredMessage;
             }
             if (s == string.Empty)
             {
@@ -422,75 +422,75 @@ namespace GalviTec
                 RegistryAccess.SetStringRegistryValue("003", Program.InternetRequiredMessage);
                 Program.ServerConnectionErrorMessage = this.L.SelectSingleNode("id[@k='003A']").Attributes["v"].Value;
                 RegistryAccess.SetStringRegistryValue("003A", Program.ServerConnectionErrorMessage);
-                Program.ReservedText004 = this.L.SelectSingleNode("id[@k='004']").Attributes["v"].Value;
-                Program.ReservedText005 = this.L.SelectSingleNode("id[@k='005']").Attributes["v"].Value;
-                Program.ReservedText006 = this.L.SelectSingleNode("id[@k='006']").Attributes["v"].Value;
-                Program.ReservedText007 = this.L.SelectSingleNode("id[@k='007']").Attributes["v"].Value;
-                Program.ReservedText008 = this.L.SelectSingleNode("id[@k='008']").Attributes["v"].Value;
-                Program.ReservedText009 = this.L.SelectSingleNode("id[@k='009']").Attributes["v"].Value;
-                Program.ReservedText010 = this.L.SelectSingleNode("id[@k='010']").Attributes["v"].Value;
-                Program.ReservedText011 = this.L.SelectSingleNode("id[@k='011']").Attributes["v"].Value;
-                Program.ReservedText012 = this.L.SelectSingleNode("id[@k='012']").Attributes["v"].Value;
-                Program.ReservedText013 = this.L.SelectSingleNode("id[@k='013']").Attributes["v"].Value;
-                Program.ReservedText014 = this.L.SelectSingleNode("id[@k='014']").Attributes["v"].Value;
-                Program.ReservedText015 = this.L.SelectSingleNode("id[@k='015']").Attributes["v"].Value;
-                Program.ReservedText016 = this.L.SelectSingleNode("id[@k='016']").Attributes["v"].Value;
-                Program.ReservedText017 = this.L.SelectSingleNode("id[@k='017']").Attributes["v"].Value;
-                Program.ReservedText018 = this.L.SelectSingleNode("id[@k='018']").Attributes["v"].Value;
-                Program.ReservedText019 = this.L.SelectSingleNode("id[@k='019']").Attributes["v"].Value;
-                Program.ReservedText020 = this.L.SelectSingleNode("id[@k='020']").Attributes["v"].Value;
-                Program.ReservedText021 = this.L.SelectSingleNode("id[@k='021']").Attributes["v"].Value;
-                Program.ReservedText022 = this.L.SelectSingleNode("id[@k='022']").Attributes["v"].Value;
-                this.set_lang_text(this._022, Program.ReservedText022);
-                Program.ReservedText023 = this.L.SelectSingleNode("id[@k='023']").Attributes["v"].Value;
-                this.set_lang_text(this._023, Program.ReservedText023);
-                Program.ReservedText024 = this.L.SelectSingleNode("id[@k='024']").Attributes["v"].Value;
-                this.set_lang_text(this._024, Program.ReservedText024);
-                Program.ReservedText025 = this.L.SelectSingleNode("id[@k='025']").Attributes["v"].Value;
-                this.set_lang_text(this._025, Program.ReservedText025);
-                Program.ReservedText026 = this.L.SelectSingleNode("id[@k='026']").Attributes["v"].Value;
-                this.set_lang_text(this._026, Program.ReservedText026);
-                Program.ReservedText027 = this.L.SelectSingleNode("id[@k='027']").Attributes["v"].Value;
-                this.set_lang_text(this._027, Program.ReservedText027);
-                Program.ReservedText028 = this.L.SelectSingleNode("id[@k='028']").Attributes["v"].Value;
-                this.set_lang_text(this._028, Program.ReservedText028);
-                Program.ReservedText029 = this.L.SelectSingleNode("id[@k='029']").Attributes["v"].Value;
-                this.set_lang_text(this._029, Program.ReservedText029);
-                Program.ReservedText030 = this.L.SelectSingleNode("id[@k='030']").Attributes["v"].Value;
-                this.set_lang_text(this._030, Program.ReservedText030);
-                Program.ReservedText031 = this.L.SelectSingleNode("id[@k='031']").Attributes["v"].Value;
-                this.set_lang_text(this._031, Program.ReservedText031);
-                Program.ReservedText032 = this.L.SelectSingleNode("id[@k='032']").Attributes["v"].Value;
-                this.set_lang_text(this._032, Program.ReservedText032);
-                Program.ReservedText033 = this.L.SelectSingleNode("id[@k='033']").Attributes["v"].Value;
-                this.set_lang_text(this._033, Program.ReservedText033);
-                Program.ReservedText034 = this.L.SelectSingleNode("id[@k='034']").Attributes["v"].Value;
-                this.set_lang_text(this._034, Program.ReservedText034);
-                Program.ReservedText035 = this.L.SelectSingleNode("id[@k='035']").Attributes["v"].Value;
-                this.set_lang_text(this._035, Program.ReservedText035);
-                Program.ReservedText036 = this.L.SelectSingleNode("id[@k='036']").Attributes["v"].Value;
-                this.set_lang_text(this._036, Program.ReservedText036);
-                Program.ReservedText037 = this.L.SelectSingleNode("id[@k='037']").Attributes["v"].Value;
-                this.set_lang_text(this._037, Program.ReservedText037);
-                Program.ReservedText038 = this.L.SelectSingleNode("id[@k='038']").Attributes["v"].Value;
-                this.set_lang_text(this._038, Program.ReservedText038);
-                Program.ReservedText039 = this.L.SelectSingleNode("id[@k='039']").Attributes["v"].Value;
-                this.set_lang_text(this._039, Program.ReservedText039);
-                Program.ReservedText040 = this.L.SelectSingleNode("id[@k='040']").Attributes["v"].Value;
-                this.set_lang_text(this._040, Program.ReservedText040);
-                Program.ReservedText041 = this.L.SelectSingleNode("id[@k='041']").Attributes["v"].Value;
-                this.set_lang_text(this._041, Program.ReservedText041);
-                Program.ReservedText042 = this.L.SelectSingleNode("id[@k='042']").Attributes["v"].Value;
-                this.set_lang_text(this._042, Program.ReservedText042);
-                Program.ReservedText043 = this.L.SelectSingleNode("id[@k='043']").Attributes["v"].Value;
-                Program.ReservedText044 = this.L.SelectSingleNode("id[@k='044']").Attributes["v"].Value;
-                this.set_lang_text(this._044, Program.ReservedText044);
-                Program.ReservedText045 = this.L.SelectSingleNode("id[@k='045']").Attributes["v"].Value;
-                this.set_lang_text(this._045, Program.ReservedText045);
-                Program.ReservedText046 = this.L.SelectSingleNode("id[@k='046']").Attributes["v"].Value;
-                this.set_lang_text(this._046, Program.ReservedText046);
-                Program.ReservedText047 = this.L.SelectSingleNode("id[@k='047']").Attributes["v"].Value;
-                this.set_lang_text(this._047, Program.ReservedText047);
+                Program.ServerRequiredMessage = this.L.SelectSingleNode("id[@k='004']").Attributes["v"].Value;
+                Program.GliderTypeRequiredMessage = this.L.SelectSingleNode("id[@k='005']").Attributes["v"].Value;
+                Program.BrandRequiredMessage = this.L.SelectSingleNode("id[@k='006']").Attributes["v"].Value;
+                Program.GliderModelRequiredMessage = this.L.SelectSingleNode("id[@k='007']").Attributes["v"].Value;
+                Program.CertificationRequiredMessage = this.L.SelectSingleNode("id[@k='008']").Attributes["v"].Value;
+                Program.CategoryRequiredMessage = this.L.SelectSingleNode("id[@k='009']").Attributes["v"].Value;
+                Program.UserRequiredMessage = this.L.SelectSingleNode("id[@k='010']").Attributes["v"].Value;
+                Program.PasswordRequiredMessage = this.L.SelectSingleNode("id[@k='011']").Attributes["v"].Value;
+                Program.FlightRequiredMessage = this.L.SelectSingleNode("id[@k='012']").Attributes["v"].Value;
+                Program.PortRequiredMessage = this.L.SelectSingleNode("id[@k='013']").Attributes["v"].Value;
+                Program.GpsModelRequiredMessage = this.L.SelectSingleNode("id[@k='014']").Attributes["v"].Value;
+                Program.PilotRequiredMessage = this.L.SelectSingleNode("id[@k='015']").Attributes["v"].Value;
+                Program.AboutPageErrorMessage = this.L.SelectSingleNode("id[@k='016']").Attributes["v"].Value;
+                Program.HelpPageErrorMessage = this.L.SelectSingleNode("id[@k='017']").Attributes["v"].Value;
+                Program.DownloadingMessage = this.L.SelectSingleNode("id[@k='018']").Attributes["v"].Value;
+                Program.Text019 = this.L.SelectSingleNode("id[@k='019']").Attributes["v"].Value;
+                Program.Text020 = this.L.SelectSingleNode("id[@k='020']").Attributes["v"].Value;
+                Program.Text021 = this.L.SelectSingleNode("id[@k='021']").Attributes["v"].Value;
+                Program.Text022 = this.L.SelectSingleNode("id[@k='022']").Attributes["v"].Value;
+                this.set_lang_text(this._022, Program.Text022);
+                Program.Text023 = this.L.SelectSingleNode("id[@k='023']").Attributes["v"].Value;
+                this.set_lang_text(this._023, Program.Text023);
+                Program.Text024 = this.L.SelectSingleNode("id[@k='024']").Attributes["v"].Value;
+                this.set_lang_text(this._024, Program.Text024);
+                Program.Text025 = this.L.SelectSingleNode("id[@k='025']").Attributes["v"].Value;
+                this.set_lang_text(this._025, Program.Text025);
+                Program.Text026 = this.L.SelectSingleNode("id[@k='026']").Attributes["v"].Value;
+                this.set_lang_text(this._026, Program.Text026);
+                Program.Text027 = this.L.SelectSingleNode("id[@k='027']").Attributes["v"].Value;
+                this.set_lang_text(this._027, Program.Text027);
+                Program.Text028 = this.L.SelectSingleNode("id[@k='028']").Attributes["v"].Value;
+                this.set_lang_text(this._028, Program.Text028);
+                Program.Text029 = this.L.SelectSingleNode("id[@k='029']").Attributes["v"].Value;
+                this.set_lang_text(this._029, Program.Text029);
+                Program.Text030 = this.L.SelectSingleNode("id[@k='030']").Attributes["v"].Value;
+                this.set_lang_text(this._030, Program.Text030);
+                Program.Text031 = this.L.SelectSingleNode("id[@k='031']").Attributes["v"].Value;
+                this.set_lang_text(this._031, Program.Text031);
+                Program.Text032 = this.L.SelectSingleNode("id[@k='032']").Attributes["v"].Value;
+                this.set_lang_text(this._032, Program.Text032);
+                Program.Text033 = this.L.SelectSingleNode("id[@k='033']").Attributes["v"].Value;
+                this.set_lang_text(this._033, Program.Text033);
+                Program.Text034 = this.L.SelectSingleNode("id[@k='034']").Attributes["v"].Value;
+                this.set_lang_text(this._034, Program.Text034);
+                Program.Text035 = this.L.SelectSingleNode("id[@k='035']").Attributes["v"].Value;
+                this.set_lang_text(this._035, Program.Text035);
+                Program.Text036 = this.L.SelectSingleNode("id[@k='036']").Attributes["v"].Value;
+                this.set_lang_text(this._036, Program.Text036);
+                Program.Text037 = this.L.SelectSingleNode("id[@k='037']").Attributes["v"].Value;
+                this.set_lang_text(this._037, Program.Text037);
+                Program.Text038 = this.L.SelectSingleNode("id[@k='038']").Attributes["v"].Value;
+                this.set_lang_text(this._038, Program.Text038);
+                Program.Text039 = this.L.SelectSingleNode("id[@k='039']").Attributes["v"].Value;
+                this.set_lang_text(this._039, Program.Text039);
+                Program.Text040 = this.L.SelectSingleNode("id[@k='040']").Attributes["v"].Value;
+                this.set_lang_text(this._040, Program.Text040);
+                Program.Text041 = this.L.SelectSingleNode("id[@k='041']").Attributes["v"].Value;
+                this.set_lang_text(this._041, Program.Text041);
+                Program.Text042 = this.L.SelectSingleNode("id[@k='042']").Attributes["v"].Value;
+                this.set_lang_text(this._042, Program.Text042);
+                Program.Text043 = this.L.SelectSingleNode("id[@k='043']").Attributes["v"].Value;
+                Program.Text044 = this.L.SelectSingleNode("id[@k='044']").Attributes["v"].Value;
+                this.set_lang_text(this._044, Program.Text044);
+                Program.Text045 = this.L.SelectSingleNode("id[@k='045']").Attributes["v"].Value;
+                this.set_lang_text(this._045, Program.Text045);
+                Program.Text046 = this.L.SelectSingleNode("id[@k='046']").Attributes["v"].Value;
+                this.set_lang_text(this._046, Program.Text046);
+                Program.Text047 = this.L.SelectSingleNode("id[@k='047']").Attributes["v"].Value;
+                this.set_lang_text(this._047, Program.Text047);
                 Program.Language = lang;
             }
             catch
@@ -1053,7 +1053,7 @@ namespace GalviTec
             }
             catch
             {
-                MessageBox.Show(Program.ReservedText016);
+                MessageBox.Show(Program.AboutPageErrorMessage);
             }
         }
 
@@ -1065,7 +1065,7 @@ namespace GalviTec
             }
             catch
             {
-                MessageBox.Show(Program.ReservedText017);
+                MessageBox.Show(Program.HelpPageErrorMessage);
             }
         }
 
@@ -1272,7 +1272,7 @@ namespace GalviTec
             this.p.StartInfo.FileName = Program.FlightsFolder + @"\" + Program.GpsDump;
             this.p.StartInfo.Arguments = GpsArg;
             this.p.Start();
-            this.Tmessages.Text = Program.ReservedText018;
+            this.Tmessages.Text = Program.DownloadingMessage;
         }
 
         /// <summary>
