@@ -199,7 +199,7 @@ namespace GalviTec
             {
                 s = Program.PasswordRequiredMessage;
             }
-            string abc = string.Empty;
+            string host = string.Empty;
             if ((s == string.Empty) && (this.ListFlights.SelectedIndices.Count == 0))
             {
                 s = Program.FlightRequiredMessage;
@@ -211,7 +211,7 @@ namespace GalviTec
                     // A server name missing from the XML or an invalid URL throws. The exception
                     // message is then shown to the user instead of a localized text.
                     this.server = Program.doc.SelectSingleNode("leonardo/server[@name='" + this.c_servers.Text + "']").Attributes["url"].Value;
-                    abc = new Uri(this.server).Host.ToString();
+                    host = new Uri(this.server).Host.ToString();
                 }
                 catch (Exception exception)
                 {
@@ -220,7 +220,7 @@ namespace GalviTec
             }
             // internet_connection only tests whether the server host resolves through DNS. It does
             // not contact the server.
-            if ((s == string.Empty) && !internet_connection(abc))
+            if ((s == string.Empty) && !internet_connection(host))
             {
                 s = Program.ServerConnectionErrorMessage + this.server;
             }
@@ -279,38 +279,38 @@ namespace GalviTec
                     // or "arg=ControlA=ControlB", where the names refer to form controls. An empty
                     // control yields the localized text whose key equals that control's name. Any
                     // exception here, such as an unknown control or key, is swallowed silently.
-                    foreach (string r in Program.doc.SelectSingleNode("leonardo/gpsdump").Attributes["newstrings"].Value.Split('/'))
+                    foreach (string entry in Program.doc.SelectSingleNode("leonardo/gpsdump").Attributes["newstrings"].Value.Split('/'))
                     {
-                        string[] strArray;
-                        if (r.Contains("="))
+                        string[] parts;
+                        if (entry.Contains("="))
                         {
-                            strArray = r.Split('=');
-                            if (strArray.Length == 2)
+                            parts = entry.Split('=');
+                            if (parts.Length == 2)
                             {
-                                if (this.Controls[strArray[1]].Text == string.Empty)
+                                if (this.Controls[parts[1]].Text == string.Empty)
                                 {
-                                    s = this.L.SelectSingleNode("id[@k='" + strArray[1] + "']").Attributes["v"].Value;
+                                    s = this.L.SelectSingleNode("id[@k='" + parts[1] + "']").Attributes["v"].Value;
                                 }
                                 else
                                 {
-                                    this.GpsArgs = this.GpsArgs + " /" + strArray[0] + "=" + this.Controls[strArray[1]].Text;
+                                    this.GpsArgs = this.GpsArgs + " /" + parts[0] + "=" + this.Controls[parts[1]].Text;
                                 }
                             }
-                            if (strArray.Length == 3)
+                            if (parts.Length == 3)
                             {
-                                if (this.Controls[strArray[1]].Text == string.Empty)
+                                if (this.Controls[parts[1]].Text == string.Empty)
                                 {
-                                    s = this.L.SelectSingleNode("id[@k='" + strArray[1] + "']").Attributes["v"].Value;
+                                    s = this.L.SelectSingleNode("id[@k='" + parts[1] + "']").Attributes["v"].Value;
                                 }
-                                if ((s == string.Empty) && (this.Controls[strArray[2]].Text == string.Empty))
+                                if ((s == string.Empty) && (this.Controls[parts[2]].Text == string.Empty))
                                 {
-                                    s = this.L.SelectSingleNode("id[@k='" + strArray[2] + "']").Attributes["v"].Value;
+                                    s = this.L.SelectSingleNode("id[@k='" + parts[2] + "']").Attributes["v"].Value;
                                 }
                                 if (s == string.Empty)
                                 {
                                     // Two-control entries join both texts with a space and wrap
                                     // them in quotes, for example arg="Brazil Quixada".
-                                    this.GpsArgs = this.GpsArgs + " /" + strArray[0] + "=\"" + this.Controls[strArray[1]].Text + " " + this.Controls[strArray[2]].Text + "\"";
+                                    this.GpsArgs = this.GpsArgs + " /" + parts[0] + "=\"" + this.Controls[parts[1]].Text + " " + this.Controls[parts[2]].Text + "\"";
                                 }
                             }
                         }
@@ -539,35 +539,35 @@ namespace GalviTec
                     break;
 
                 case "servers":
-                    foreach (XmlNode node2 in this.servers)
+                    foreach (XmlNode node in this.servers)
                     {
-                        cbo.Items.Add(node2.Attributes["name"].Value.ToString());
+                        cbo.Items.Add(node.Attributes["name"].Value.ToString());
                     }
                     cbo.SelectedItem = RegistryAccess.GetStringRegistryValue("server", "");
                     return;
                 case "gliders":
                     // The server's planes attribute is a comma-separated list of plane ids, and
                     // each id is shown by its plane name.
-                    string[] strArray = Program.doc.SelectSingleNode("leonardo/server[@name='" + this.c_servers.Text + "']").Attributes["planes"].Value.Split(',');
-                    for (int i = 0; i < strArray.Length; i++)
+                    string[] planeIds = Program.doc.SelectSingleNode("leonardo/server[@name='" + this.c_servers.Text + "']").Attributes["planes"].Value.Split(',');
+                    for (int i = 0; i < planeIds.Length; i++)
                     {
-                        string str = strArray[i];
-                        cbo.Items.Add(Program.doc.SelectSingleNode("leonardo/plane[@id='" + str + "']").Attributes["name"].Value);
+                        string planeId = planeIds[i];
+                        cbo.Items.Add(Program.doc.SelectSingleNode("leonardo/plane[@id='" + planeId + "']").Attributes["name"].Value);
                     }
                     cbo.SelectedItem = RegistryAccess.GetStringRegistryValue("tglider", "");
                     return;
 
                 case "brands":
-                    foreach (XmlNode node3 in this.brands)
+                    foreach (XmlNode node in this.brands)
                     {
-                        string str2 = node3.Attributes["name"].Value;
+                        string brandName = node.Attributes["name"].Value;
                         // A brand's type attribute lists plane ids separated by commas. The brand
                         // is listed once for each id that matches the selected glider type.
-                        foreach (string str3 in node3.Attributes["type"].Value.Split(','))
+                        foreach (string planeId in node.Attributes["type"].Value.Split(','))
                         {
-                            if (str3 == Program.doc.SelectSingleNode("leonardo/plane[@name='" + this.c_gliders.Text + "']").Attributes["id"].Value)
+                            if (planeId == Program.doc.SelectSingleNode("leonardo/plane[@name='" + this.c_gliders.Text + "']").Attributes["id"].Value)
                             {
-                                cbo.Items.Add(str2);
+                                cbo.Items.Add(brandName);
                             }
                         }
                     }
@@ -579,9 +579,9 @@ namespace GalviTec
                     // for the other types.
                     if ((this.c_gliders.Text == "Paraglider") || (this.c_gliders.Text == "Paramotor"))
                     {
-                        foreach (XmlNode node4 in this.certs)
+                        foreach (XmlNode node in this.certs)
                         {
-                            cbo.Items.Add(node4.Attributes["name"].Value);
+                            cbo.Items.Add(node.Attributes["name"].Value);
                         }
                         cbo.SelectedItem = RegistryAccess.GetStringRegistryValue("certification", "");
                     }
@@ -590,17 +590,17 @@ namespace GalviTec
                 case "category":
                     // The selected certification's cat attribute lists the category ids allowed
                     // for it.
-                    foreach (string str4 in Program.doc.SelectSingleNode("leonardo/certification[@name='" + this.c_certification.Text + "']").Attributes["cat"].Value.Split(','))
+                    foreach (string categoryId in Program.doc.SelectSingleNode("leonardo/certification[@name='" + this.c_certification.Text + "']").Attributes["cat"].Value.Split(','))
                     {
-                        cbo.Items.Add(Program.doc.SelectSingleNode("leonardo/category[@id='" + str4 + "']").Attributes["name"].Value);
+                        cbo.Items.Add(Program.doc.SelectSingleNode("leonardo/category[@id='" + categoryId + "']").Attributes["name"].Value);
                     }
                     cbo.SelectedItem = RegistryAccess.GetStringRegistryValue("category", "");
                     return;
 
                 case "gps":
-                    foreach (XmlNode node5 in this.GpsS)
+                    foreach (XmlNode node in this.GpsS)
                     {
-                        cbo.Items.Add(node5.Attributes["name"].Value);
+                        cbo.Items.Add(node.Attributes["name"].Value);
                     }
                     cbo.SelectedItem = RegistryAccess.GetStringRegistryValue("gps", "");
                     break;
@@ -1085,9 +1085,9 @@ namespace GalviTec
             list.Sort();
             list.Reverse();
             this.ListFlights.Items.Clear();
-            foreach (string str in list)
+            foreach (string fileName in list)
             {
-                this.ListFlights.Items.Add(str.ToLower());
+                this.ListFlights.Items.Add(fileName.ToLower());
             }
         }
 
@@ -1110,15 +1110,15 @@ namespace GalviTec
         {
             // b_send_Click has already made sure a flight is selected. The file name is
             // lower-cased by ListAllFiles.
-            string str = this.ListFlights.SelectedItem.ToString();
-            string str2 = File.ReadAllText(Program.FlightsFolder + @"\" + str);
+            string fileName = this.ListFlights.SelectedItem.ToString();
+            string igc = File.ReadAllText(Program.FlightsFolder + @"\" + fileName);
             Dictionary<string, object> postParameters = new Dictionary<string, object>();
             postParameters.Add("user", this.t_user.Text.Trim());
             postParameters.Add("pass", this.t_pass.Text.Trim());
             // igcfn is the file name without ".igc", for example "2013-05-01.igc" becomes
             // "2013-05-01".
-            postParameters.Add("igcfn", str.Replace(".igc", ""));
-            postParameters.Add("IGCigcIGC", str2);
+            postParameters.Add("igcfn", fileName.Replace(".igc", ""));
+            postParameters.Add("IGCigcIGC", igc);
             try
             {
                 // The lookup throws when no certification is chosen, which happens for glider
@@ -1222,9 +1222,9 @@ namespace GalviTec
             int num = 0;
             ((ComboBox) obj).Items.Clear();
             ((ComboBox) obj).Items.Add("USB");
-            foreach (string str in SerialPort.GetPortNames())
+            foreach (string portName in SerialPort.GetPortNames())
             {
-                ((ComboBox) obj).Items.Add(str);
+                ((ComboBox) obj).Items.Add(portName);
                 num++;
             }
             ((ComboBox) obj).SelectedItem = RegistryAccess.GetStringRegistryValue("com", "");
@@ -1286,8 +1286,8 @@ namespace GalviTec
             if (m.Msg == 0x4a)
             {
                 CopyData data = (CopyData) m.GetLParam(typeof(CopyData));
-                string str = Marshal.PtrToStringAnsi(data.lpData, data.cbData);
-                this.Tmessages.Text = str;
+                string text = Marshal.PtrToStringAnsi(data.lpData, data.cbData);
+                this.Tmessages.Text = text;
                 m.Result = new IntPtr(1);
             }
             else

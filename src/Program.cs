@@ -60,7 +60,7 @@ namespace GalviTec
         public static String Text047;
 
         public static String Language;
-        public static String uSrPath;
+        public static String UserPath;
 
         public static XmlDocument doc = new XmlDocument();
         public static String FlightsFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\My Flights";
@@ -100,7 +100,7 @@ namespace GalviTec
             }
 
             Language = RegistryAccess.GetStringRegistryValue("Language", "english");
-            uSrPath = FlightsFolder + "\\";
+            UserPath = FlightsFolder + "\\";
 
             New_get_conf();
         }
@@ -110,11 +110,11 @@ namespace GalviTec
             if (!internet_connection("www.flightserver.example"))
             {
                 //em caso de nao ter acesso à internet
-                if (File.Exists(uSrPath + "config.xml"))
+                if (File.Exists(UserPath + "config.xml"))
                 {
                     try
                     {
-                        doc.Load(uSrPath + "config.xml");
+                        doc.Load(UserPath + "config.xml");
                         GpsDump = Path.GetFileName(doc.SelectSingleNode("leonardo/gpsdump").Attributes["version"].Value);
                         double GpsDumpSize = double.Parse(doc.SelectSingleNode("leonardo/gpsdump").Attributes["size"].Value);
                         FileInfo directory = new FileInfo(FlightsFolder + "\\" + GpsDump);
@@ -167,7 +167,7 @@ namespace GalviTec
                 try
                 {
                     doc.Load("http://www.flightserver.example/GalviTec/galvitec");
-                    doc.Save(uSrPath + "config.xml");
+                    doc.Save(UserPath + "config.xml");
                     if (Convert.ToInt16(doc.SelectSingleNode("leonardo/galvitec").Attributes["version"].Value) > MYVERSION)
                     {
                         UpgradeRequiredMessage = RegistryAccess.GetStringRegistryValue("001", UpgradeRequiredMessage);
@@ -185,9 +185,9 @@ namespace GalviTec
                 }
                 catch
                 {
-                    if (File.Exists(uSrPath + "config.xml"))
+                    if (File.Exists(UserPath + "config.xml"))
                     {
-                        doc.Load(uSrPath + "config.xml");
+                        doc.Load(UserPath + "config.xml");
                     }
                     else
                     {
@@ -205,8 +205,8 @@ namespace GalviTec
                     {
                         if (File.Exists(FlightsFolder + "\\" + GpsDump))
                         {
-                            FileInfo wwf = new FileInfo(FlightsFolder + "\\" + GpsDump);
-                            if (wwf.Length != GpsdumpSize)
+                            FileInfo DumpFile = new FileInfo(FlightsFolder + "\\" + GpsDump);
+                            if (DumpFile.Length != GpsdumpSize)
                             {
                                 File.Delete(FlightsFolder + "\\" + GpsDump);
                                 if (internet_connection("www.gethome.no"))
