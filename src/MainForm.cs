@@ -211,11 +211,11 @@ namespace GalviTec
                     // A server name missing from the XML or an invalid URL throws. The exception
                     // message is then shown to the user instead of a localized text.
                     this.server = Program.doc.SelectSingleNode("leonardo/server[@name='" + this.c_servers.Text + "']").Attributes["url"].Value;
-                    host = new Uri(this.server).Host.ToString();
+                    host = new Uri(this.server).Host;
                 }
                 catch (Exception exception)
                 {
-                    s = exception.Message.ToString();
+                    s = exception.Message;
                 }
             }
             // internet_connection only tests whether the server host resolves through DNS. It does
@@ -255,7 +255,7 @@ namespace GalviTec
             this._027.BackColor = Color.RosyBrown;
             string s = string.Empty;
             this.pilot = this.tPilot.Text.Trim();
-            this.Poff = Convert.ToBoolean(this._026.Checked);
+            this.Poff = this._026.Checked;
             if (s == string.Empty && this.comport == string.Empty)
             {
                 s = Program.PortRequiredMessage;
@@ -529,7 +529,7 @@ namespace GalviTec
                 case "language":
                     foreach (XmlNode node in this.Languages)
                     {
-                        cbo.Items.Add(node.Attributes["name"].Value.ToString());
+                        cbo.Items.Add(node.Attributes["name"].Value);
                         // If nothing is stored in the registry, "english" is preselected.
                         if (node.Attributes["name"].Value == RegistryAccess.GetStringRegistryValue("Language", "english"))
                         {
@@ -541,7 +541,7 @@ namespace GalviTec
                 case "servers":
                     foreach (XmlNode node in this.servers)
                     {
-                        cbo.Items.Add(node.Attributes["name"].Value.ToString());
+                        cbo.Items.Add(node.Attributes["name"].Value);
                     }
                     cbo.SelectedItem = RegistryAccess.GetStringRegistryValue("server", "");
                     return;
@@ -549,9 +549,8 @@ namespace GalviTec
                     // The server's planes attribute is a comma-separated list of plane ids, and
                     // each id is shown by its plane name.
                     string[] planeIds = Program.doc.SelectSingleNode("leonardo/server[@name='" + this.c_servers.Text + "']").Attributes["planes"].Value.Split(',');
-                    for (int i = 0; i < planeIds.Length; i++)
+                    foreach (string planeId in planeIds)
                     {
-                        string planeId = planeIds[i];
                         cbo.Items.Add(Program.doc.SelectSingleNode("leonardo/plane[@id='" + planeId + "']").Attributes["name"].Value);
                     }
                     cbo.SelectedItem = RegistryAccess.GetStringRegistryValue("tglider", "");
@@ -1080,8 +1079,7 @@ namespace GalviTec
         /// </summary>
         private void ListAllFiles()
         {
-            ArrayList list = new ArrayList();
-            list = this.ShowFiles(Program.FlightsFolder);
+            ArrayList list = this.ShowFiles(Program.FlightsFolder);
             list.Sort();
             list.Reverse();
             this.ListFlights.Items.Clear();
@@ -1219,13 +1217,11 @@ namespace GalviTec
         /// </summary>
         public static void SetPortNameValues(object obj)
         {
-            int num = 0;
             ((ComboBox) obj).Items.Clear();
             ((ComboBox) obj).Items.Add("USB");
             foreach (string portName in SerialPort.GetPortNames())
             {
                 ((ComboBox) obj).Items.Add(portName);
-                num++;
             }
             ((ComboBox) obj).SelectedItem = RegistryAccess.GetStringRegistryValue("com", "");
         }
@@ -1283,11 +1279,10 @@ namespace GalviTec
         /// </summary>
         protected override void WndProc(ref Message m)
         {
-            if (m.Msg == 0x4a)
+            if (m.Msg == WM_COPYDATA)
             {
                 CopyData data = (CopyData) m.GetLParam(typeof(CopyData));
-                string text = Marshal.PtrToStringAnsi(data.lpData, data.cbData);
-                this.Tmessages.Text = text;
+                this.Tmessages.Text = Marshal.PtrToStringAnsi(data.lpData, data.cbData);
                 m.Result = new IntPtr(1);
             }
             else

@@ -148,7 +148,7 @@ namespace GalviTec
                     catch (Exception e1)
                     {
                         InternetRequiredMessage = RegistryAccess.GetStringRegistryValue("003", InternetRequiredMessage);
-                        MessageBox.Show(InternetRequiredMessage + "\n" + e1.Message.ToString());
+                        MessageBox.Show(InternetRequiredMessage + "\n" + e1.Message);
                         Application.Exit();
                         return;
                     }
